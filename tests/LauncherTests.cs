@@ -15,7 +15,7 @@ public class LauncherTests : IDisposable
     readonly string root = Directory.CreateTempSubdirectory().FullName;
     readonly string install;
 
-    // A fresh working folder (the install folder) in root; updates unpack into root/tempDownload.
+    // root/install is the working folder; updates unpack into root/tempDownload.
     public LauncherTests()
     {
         install = Directory.CreateDirectory(root + "/install").FullName;
@@ -65,9 +65,7 @@ public class LauncherTests : IDisposable
         PlayerData data = SaveSystem.LoadPlayer();
         Assert.Equal(("0.0.1", false), (data.Version_Launcher, data.New_Launcher));
         Assert.False(Directory.Exists(root + "/tempDownload"));
-        Assert.True(launcher.Button_Games.activeSelf);
-        Assert.False(launcher.New_Version.activeSelf);
-        Assert.StartsWith("Current Version | 0.0.1 |", Scene.Frame(launcher));
+        Assert.Equal("Current Version | 0.0.1 | New_Version False | Loading False | Button_Games True", Scene.Frame(launcher));
     }
 
     [Fact]
@@ -76,9 +74,7 @@ public class LauncherTests : IDisposable
         Save("0.0.1", false);
         Launcher launcher = Scene.Build(VersionUrl("0.0.2\n"));
 
-        Assert.True(launcher.New_Version.activeSelf);
-        Assert.False(launcher.Button_Games.activeSelf);
-        Assert.StartsWith("Download Patch : 0 %", Scene.Frame(launcher));
+        Assert.Equal("Download Patch : 0 % | 0.0.1 | New_Version True | Loading False | Button_Games False", Scene.Frame(launcher));
     }
 
     [Fact]

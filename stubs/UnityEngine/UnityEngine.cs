@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public class HeaderAttribute(string header) : Attribute { public readonly string header = header; }
+    public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
 
     public class Component
     {
@@ -79,10 +79,7 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Console.WriteLine($"Resolution {width}x{height}");
-        }
+        public static void SetResolution(int width, int height, bool fullscreen) { Console.WriteLine($"Resolution {width}x{height}"); }
     }
 
     public static class Application
