@@ -124,7 +124,7 @@ public class LauncherTests : IDisposable
     public void LinkButtonsOpenTheirOwnAddresses()
     {
         string[] links = { "Web_Site", "News_1", "News_2", "Social_1", "Social_2", "Social_3" };
-        Launcher launcher = Scene.Build([.. Array.ConvertAll(links, f => $"{f}=https://{f}.test/"), VersionUrl("0.0.1")]);
+        Launcher launcher = Scene.Build(Array.ConvertAll(links, f => $"{f}=https://{f}.test/"));
         StringWriter output = new StringWriter();
         TextWriter console = Console.Out;
         Console.SetOut(output);

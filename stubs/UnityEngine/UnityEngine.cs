@@ -124,22 +124,27 @@ namespace UnityEngine.Networking
     {
         string url;
         public DownloadHandler downloadHandler = new DownloadHandler();
+        public string error;
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest { url = url };
 
-        // Fetches the address at once (http, https or file); the request is the operation to yield.
+        // Fetches the address at once (http, https or file); the request is the operation to yield; error tells a failure.
         public UnityWebRequest SendWebRequest()
         {
-            Uri uri = new Uri(url);
-            byte[] body = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : new HttpClient().GetByteArrayAsync(uri).GetAwaiter().GetResult();
-            downloadHandler.Receive(body);
+            try
+            {
+                Uri uri = new Uri(url);
+                byte[] body = uri.IsFile ? File.ReadAllBytes(uri.LocalPath) : new HttpClient().GetByteArrayAsync(uri).GetAwaiter().GetResult();
+                downloadHandler.Receive(body);
+            }
+            catch (Exception e) { error = e.Message; }
             return this;
         }
     }
 
     public class DownloadHandler
     {
-        public string text { get; private set; }
+        public string text { get; private set; } = "";
 
         internal virtual void Receive(byte[] body) { text = Encoding.UTF8.GetString(body); }
     }
