@@ -15,7 +15,7 @@ public class Player : MonoBehaviour
         _launcher = Target.GetComponent<Launcher>();
 
         string path = "C:/Users/Public/RizzMaker";
-        if (!Directory.Exists(path))
+        if (!File.Exists(path + "/player.rzz"))
         {
             Directory.CreateDirectory(path);
 

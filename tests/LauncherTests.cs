@@ -66,6 +66,8 @@ public class LauncherTests : IDisposable
         Assert.Equal(("0.0.1", false), (data.Version_Launcher, data.New_Launcher));
         Assert.False(Directory.Exists(root + "/tempDownload"));
         Assert.Equal("Current Version | 0.0.1 | New_Version False | Loading False | Button_Games True", Scene.Frame(launcher));
+        File.Delete("C:/Users/Public/RizzMaker/player.rzz");
+        Assert.Equal(Scene.Frame(launcher), Scene.Frame(Scene.Build(VersionUrl("0.0.1"))));
     }
 
     [Fact]
