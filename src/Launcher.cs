@@ -127,7 +127,7 @@ public class Launcher : MonoBehaviour {
 
         latestVersion = versionRequest.downloadHandler.text.Trim();
 
-        if (latestVersion != _player.Version_Launcher)
+        if (versionRequest.error == null && latestVersion != _player.Version_Launcher)
         {
             /* Caricamento patch*/
             New_Version.SetActive(true);
@@ -159,6 +159,11 @@ public class Launcher : MonoBehaviour {
         string zipFilePath = Path.Combine(Temp_Path, "RizzMaker-Test.zip");
         downloadRequest.downloadHandler = new DownloadHandlerFile(zipFilePath);
         yield return downloadRequest.SendWebRequest();
+        if (downloadRequest.error != null)
+        {
+            Loading.gameObject.SetActive(false);
+            yield break;
+        }
 
         System.IO.Compression.ZipFile.ExtractToDirectory(Temp_Path + "/RizzMaker-Test.zip", Temp_Path);
 

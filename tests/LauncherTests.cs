@@ -77,6 +77,7 @@ public class LauncherTests : IDisposable
         Launcher launcher = Scene.Build(VersionUrl("0.0.2\n"));
 
         Assert.Equal("Download Patch : 0 % | 0.0.1 | New_Version True | Loading False | Button_Games False", Scene.Frame(launcher));
+        Assert.True(Scene.Build().Button_Games.activeSelf);
     }
 
     [Fact]
@@ -86,10 +87,12 @@ public class LauncherTests : IDisposable
         string build = Directory.CreateDirectory(root + "/zip/RizzMaker-Test/RizzMakerProgram_Data").Parent.FullName;
         Zip(build + "/UnityDll.zip", "UnityPlayer.dll");
         Zip(build + "/RizzMakerProgram_Data/sharedassets0.assets.resS.zip", "sharedassets0.assets.resS");
-        ZipFile.CreateFromDirectory(build, root + "/update.zip", CompressionLevel.Fastest, true);
         Script(install + "/DeleteFiles.bat");
         Launcher launcher = Scene.Build(VersionUrl("0.0.2"), "downloadUrl=" + new Uri(root + "/update.zip"));
 
+        Scene.Call(launcher, "StartDownload");
+        Assert.False(launcher.Loading.gameObject.activeSelf || quit);
+        ZipFile.CreateFromDirectory(build, root + "/update.zip", CompressionLevel.Fastest, true);
         Scene.Call(launcher, "StartDownload");
 
         string unpacked = root + "/tempDownload/RizzMaker-Test";
