@@ -48,18 +48,18 @@ public class Launcher : MonoBehaviour {
 
     void Update()
     {
-        if (Start_Loading == true)
+        if (Start_Loading)
         {
-            Kb.text = "Download Patch : " + progressBar.value.ToString() + " %";
+            Kb.text = "Download Patch : " + progressBar.value + " %";
         }
         else
         {
             Kb.text = "Current Version";
         }
 
-        if (Start_Loading == true)
+        if (Start_Loading)
         {
-            Loading.transform.rotation = (Loading.transform.rotation * (Quaternion.Euler(0, 0, -1f)));
+            Loading.rotation = Loading.rotation * Quaternion.Euler(0, 0, -1f);
         }
 
         Launcher_Version.text = _player.Version_Launcher;
@@ -69,7 +69,7 @@ public class Launcher : MonoBehaviour {
     {
         yield return new WaitForSeconds(0.1f);
 
-        if (_player.New_Launcher == true)
+        if (_player.New_Launcher)
         {
             // LAUNCHER
             if (!Directory.Exists(_player.Initial_Path))
@@ -165,7 +165,7 @@ public class Launcher : MonoBehaviour {
             yield break;
         }
 
-        System.IO.Compression.ZipFile.ExtractToDirectory(Temp_Path + "/RizzMaker-Test.zip", Temp_Path);
+        System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, Temp_Path);
 
         string path1 = Temp_Path + "/RizzMaker-Test";
         string path2 = Temp_Path + "/RizzMaker-Test/RizzMakerProgram_Data";

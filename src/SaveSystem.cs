@@ -7,9 +7,7 @@ public class SaveSystem
     {
         string path = "C:/Users/Public/RizzMaker/player.rzz";
 
-        PlayerData data = new PlayerData(player);
-
-        File.WriteAllText(path, JsonUtility.ToJson(data));
+        File.WriteAllText(path, JsonUtility.ToJson(new PlayerData(player)));
     }
 
     public static PlayerData LoadPlayer()
@@ -17,9 +15,7 @@ public class SaveSystem
         string path = "C:/Users/Public/RizzMaker/player.rzz";
         if (File.Exists(path))
         {
-            PlayerData data = JsonUtility.FromJson<PlayerData>(File.ReadAllText(path));
-
-            return data;
+            return JsonUtility.FromJson<PlayerData>(File.ReadAllText(path));
         }
         else
         {
