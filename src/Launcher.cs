@@ -43,7 +43,7 @@ public class Launcher : MonoBehaviour {
 
     public void AfterStart()
     {
-        StartCoroutine(NewTest());
+        StartCoroutine(InstallOrCheckVersion());
     }
 
     void Update()
@@ -65,7 +65,7 @@ public class Launcher : MonoBehaviour {
         Launcher_Version.text = _player.Version_Launcher;
     }
 
-    IEnumerator NewTest()
+    IEnumerator InstallOrCheckVersion()
     {
         yield return new WaitForSeconds(0.1f);
 
@@ -167,14 +167,14 @@ public class Launcher : MonoBehaviour {
 
         System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, Temp_Path);
 
-        string path1 = Temp_Path + "/RizzMaker-Test";
-        string path2 = Temp_Path + "/RizzMaker-Test/RizzMakerProgram_Data";
+        string programPath = Temp_Path + "/RizzMaker-Test";
+        string dataPath = Temp_Path + "/RizzMaker-Test/RizzMakerProgram_Data";
 
-        System.IO.Compression.ZipFile.ExtractToDirectory(path1 + "/UnityDll.zip", path1);
-        File.Delete(path1 + "/UnityDll.zip");
+        System.IO.Compression.ZipFile.ExtractToDirectory(programPath + "/UnityDll.zip", programPath);
+        File.Delete(programPath + "/UnityDll.zip");
 
-        System.IO.Compression.ZipFile.ExtractToDirectory(path2 + "/sharedassets0.assets.resS.zip", path2);
-        File.Delete(path2 + "/sharedassets0.assets.resS.zip");
+        System.IO.Compression.ZipFile.ExtractToDirectory(dataPath + "/sharedassets0.assets.resS.zip", dataPath);
+        File.Delete(dataPath + "/sharedassets0.assets.resS.zip");
 
         _player.Initial_Path = Directory.GetCurrentDirectory();
         _player.New_Launcher = true;
